@@ -66,10 +66,9 @@ namespace RunMemtest
             }
             else  //Single view
             {
-                // Sorting by errors only once an error exists keeps failing instances at the top
-                // in single view.
-                if (m_ParaMeter.iMemTotalErrors > 0)
-                    m_dt_memInfo.DefaultView.Sort = "Errors DESC";
+                // With Change Sorting on, sorting by errors once an error exists keeps failing
+                // instances at the top in single view.
+                m_dt_memInfo.DefaultView.Sort = (m_ParaMeter.ChangSorting && m_ParaMeter.iMemTotalErrors > 0) ? "Errors DESC" : "";
                 dv_memInfo_1 = m_dt_memInfo.DefaultView;
                 dv_memInfo_2 = m_dt_memInfo.DefaultView;
             }
@@ -78,6 +77,8 @@ namespace RunMemtest
         }
         public void Close()
         {
+            if (m_ParaMeter.MemSelectVersion == null)
+                return;
             var processes = Process.GetProcessesByName(m_ParaMeter.MemSelectVersion.FileName);
             foreach (var process in processes)
             {
@@ -145,7 +146,7 @@ namespace RunMemtest
         }
         public bool StartMemtest()
         {
-            if (!File.Exists(m_ParaMeter.MemSelectVersion.FilePath))
+            if (m_ParaMeter.MemSelectVersion == null || !File.Exists(m_ParaMeter.MemSelectVersion.FilePath))
             {
                 MessageBox.Show(" Cannot Find the memTestPro.exe or memtest.exe File", "ERROR!!!", MessageBoxButtons.OK, MessageBoxIcon.Error);
                 return false;

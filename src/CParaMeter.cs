@@ -136,8 +136,8 @@ namespace RunMemtest
       iniAdd("WindowLocationOffset_X", 136);
       iniAdd("WindowLocationOffset_Y", 160);
       iniAdd("MaximumMemoryUsagePerMemtest", 2048);
-      iniAdd("Bandwidth", 16);
-      iniAdd("ModuleSize", 2400);
+      iniAdd("Bandwidth", 2400);
+      iniAdd("ModuleSize", 16);
       iniAdd("PartNumber", "");
       iniAdd("SerialNumber", "");
 

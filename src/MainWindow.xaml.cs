@@ -154,7 +154,9 @@ namespace RunMemtest
                 m_ParaMeter.CalcMemTestParameter();
                 UpdateCalcRes();
                 SaveProfileData();
-                Start_MemTest();
+                // Without a tester to start, nothing is watched.
+                if (!Start_MemTest())
+                    return;
                 // RunInBackground is forced on before the status is chosen, so an auto run always
                 // goes straight to MEMTEST_BURNING.
                 m_ParaMeter.RunInBackground = true;
@@ -415,9 +417,9 @@ namespace RunMemtest
         }
         void OnStartDone(Object sender, EventArgs e)
         {
-            // The burn only follows an open that was started as OPENING. A plain start in the
-            // foreground is left waiting.
-            if (m_ParaMeter.RunMemtestStatus == MemtestState.MEMTEST_OPENING)
+            // The burn follows an open started as OPENING, or in the background as BURNING. A plain
+            // start in the foreground is left waiting.
+            if (m_ParaMeter.RunMemtestStatus == MemtestState.MEMTEST_OPENING || m_ParaMeter.RunMemtestStatus == MemtestState.MEMTEST_BURNING)
                 Burning_MemTest();
         }
         void OnRunDone(Object sender, EventArgs e)
@@ -435,10 +437,12 @@ namespace RunMemtest
 
         void Start_MemTest_Click(Object sender, EventArgs e)
         {
-            Start_MemTest();
+            if (!Start_MemTest())
+                return;
             // The status is set after Start_MemTest. BTNStatus reads it later on the dispatcher,
-            // so the burn buttons still reflect this value.
-            m_ParaMeter.RunMemtestStatus = (m_ParaMeter.RunInBackground) ? MemtestState.MEMTEST_BURNING : MemtestState.MEMTEST_OPENING;
+            // so the burn buttons still reflect this value: a start in the foreground waits for
+            // Start Burning.
+            m_ParaMeter.RunMemtestStatus = (m_ParaMeter.RunInBackground) ? MemtestState.MEMTEST_BURNING : MemtestState.MEMTEST_WAITING_TO_START;
             if (m_ParaMeter.RunInBackground)
             {
                 TabCtrl.SelectedIndex = 1;
@@ -456,7 +460,7 @@ namespace RunMemtest
             m_MemTest.RunMemtest();
         }
 
-        void Start_MemTest()
+        bool Start_MemTest()
         {
             m_MemTest.Close();
             SaveProfileData();
@@ -468,7 +472,9 @@ namespace RunMemtest
             if (m_MemTest.StartMemtest())
             {
                 BTNStatus(Status: false);
+                return true;
             }
+            return false;
         }
         void AutoCalc_Click(Object sender, EventArgs e)
         {
@@ -550,7 +556,7 @@ namespace RunMemtest
         void OnCPUZReady(Object sender, EventArgs e)
         {
             // A failed CPU-Z start leaves the SPD tab hidden.
-            if (((memtestEventArgs)e).m_Status != true)
+            if ((((memtestEventArgs)e).m_Status as bool?) != true)
                 return;
 
             ThreadPool.QueueUserWorkItem(new WaitCallback((o) =>

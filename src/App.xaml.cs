@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace RunMemtest
+{
+    public partial class App : Application
+    {
+    }
+}
