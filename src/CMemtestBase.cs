@@ -21,7 +21,7 @@ namespace RunMemtest
         private const uint SWP_NOZORDER = 0x0004;
         private const uint SWP_NOACTIVATE = 0x0010;
 
-        private static readonly Regex m_StatusRegex = new Regex(@"([\d.,]+)\s*%\s*Coverage\D*(\d+)\s*Error", RegexOptions.IgnoreCase);
+        private static readonly Regex m_StatusRegex = new Regex(@"(\d+(?:[.,]\d+)?)\s*%\s*Coverage\D*(\d+)\s*Error", RegexOptions.IgnoreCase);
 
         private IntPtr m_hWnd = IntPtr.Zero;
         private IntPtr m_hMemory = IntPtr.Zero;
