@@ -253,6 +253,8 @@ namespace RunMemtest
             BTNStatus(true);
             Win32.SetForegroundWindow(new WindowInteropHelper(this).Handle);
             CRegistry.CreateStartup(false);
+            // A run that reaches here has ended, so the next start does not report it as FAIL.
+            m_ParaMeter.IsRunning = false;
         }
         void btn_Close_MouseEnter(object sender, MouseEventArgs e)
         {
@@ -479,6 +481,7 @@ namespace RunMemtest
         void AutoCalc_Click(Object sender, EventArgs e)
         {
             m_ParaMeter.UpdateSysteminfo(0, false);
+            UpdateReservedMemory();
             m_ParaMeter.CalcMemTestParameter();
             UpdateCalcRes();
             SaveProfileData();
