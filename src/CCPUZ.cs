@@ -147,6 +147,7 @@ namespace RunMemtest
                 Win32.SendMessage(listTAB_SPD[2], WM_KEYDOWN, VK_DOWN, 0);
             }
 
+            Ready = true;
             m_Evmgr.PaintRefreshEventCall(new memtestEventArgs(true));
             string msg = CheckSPD();
             if (msg != "")

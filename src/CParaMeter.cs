@@ -461,14 +461,20 @@ namespace RunMemtest
         //  CPU
         //   Ref: https://www.techpowerup.com/forums/threads/get-hardware-information-using-wmi-and-msinfo32.231109/
         //   Ref: https://www.techpowerup.com/forums/threads/system-mining-stats.231161/#post-3687562
-        var searcher = new System.Management.ManagementObjectSearcher(
-            new System.Management.ObjectQuery("SELECT * FROM Win32_Processor"));
-        // If there are several processor objects, the last one wins, so the logical count is that
-        // of one socket and not the sum.
-        foreach (System.Management.ManagementObject obj in searcher.Get())
+        using (var searcher = new System.Management.ManagementObjectSearcher(
+            new System.Management.ObjectQuery("SELECT * FROM Win32_Processor")))
+        using (var results = searcher.Get())
         {
-          NumberOfLogicalProcessors = Convert.ToUInt32(obj["NumberOfLogicalProcessors"]);
-          LoadPercentage = Convert.ToUInt16(obj["LoadPercentage"]);
+          // If there are several processor objects, the last one wins, so the logical count is that
+          // of one socket and not the sum.
+          foreach (System.Management.ManagementObject obj in results)
+          {
+            using (obj)
+            {
+              NumberOfLogicalProcessors = Convert.ToUInt32(obj["NumberOfLogicalProcessors"]);
+              LoadPercentage = Convert.ToUInt16(obj["LoadPercentage"]);
+            }
+          }
         }
 
         //  RAM
@@ -485,11 +491,17 @@ namespace RunMemtest
 
         //  Motherboard
         //   Ref: https://www.techpowerup.com/forums/threads/get-hardware-information-using-wmi-and-msinfo32.231109/
-        searcher = new System.Management.ManagementObjectSearcher(
-            new System.Management.ObjectQuery("SELECT * FROM Win32_BaseBoard"));
-        foreach (System.Management.ManagementObject obj in searcher.Get())
+        using (var searcher = new System.Management.ManagementObjectSearcher(
+            new System.Management.ObjectQuery("SELECT * FROM Win32_BaseBoard")))
+        using (var results = searcher.Get())
         {
-          Manufacturer = Convert.ToString(obj["Manufacturer"]);
+          foreach (System.Management.ManagementObject obj in results)
+          {
+            using (obj)
+            {
+              Manufacturer = Convert.ToString(obj["Manufacturer"]);
+            }
+          }
         }
 
         FreePhysicalMemory = Convert.ToUInt64(statEX.ullAvailPhys);
@@ -542,13 +554,14 @@ namespace RunMemtest
     /// </summary>
     public void CalcMemTestParameter()
     {
-      // The uint subtraction wraps if the reserved size is larger than free memory, which yields a
-      // very large ramAvail.
-      uint ramAvail = (uint)((FreePhysicalMemory / 1024 / 1024) - ReservedMemorySize);
+      // A reserve larger than the free memory leaves nothing to test.
+      ulong freeMemory = FreePhysicalMemory / 1024 / 1024;
+      uint ramAvail = (uint)(freeMemory > ReservedMemorySize ? freeMemory - ReservedMemorySize : 0);
 
-      // The default is one test copy per two logical processors; a single processor gives 0, and
-      // the division below then throws.
-      uint openCount = NumLock ? OpenCount : (NumberOfLogicalProcessors / 2);
+      // The default is one test copy per two logical processors, and at least one; a locked count
+      // of 0 is not set, so it takes the default too.
+      uint step = Math.Max(1u, NumberOfLogicalProcessors / 2);
+      uint openCount = (NumLock && OpenCount > 0) ? OpenCount : step;
       // For example, 16000 MB free with 8 processors gives 4 copies of 4000 MB each. That is not
       // under a 2048 cap, so the last branch runs instead.
       if ((((ramAvail / openCount)) < MaximumMemoryUsagePerMemtest && this.SizeLock == false) || NumLock)
@@ -574,7 +587,7 @@ namespace RunMemtest
         // the total can overshoot the free memory by up to one step.
         while (ramAvail > OpenCount * OpenMemorySize)
         {
-          defOpenCount = OpenCount = OpenCount + (NumberOfLogicalProcessors / 2);
+          defOpenCount = OpenCount = OpenCount + step;
         }
 
         return;
@@ -586,7 +599,7 @@ namespace RunMemtest
       // stops once each share is no more than the cap.
       while ((OpenMemorySize) > (ulong)(MaximumMemoryUsagePerMemtest))
       {
-        defOpenCount = OpenCount = OpenCount + (NumberOfLogicalProcessors / 2);
+        defOpenCount = OpenCount = OpenCount + step;
         defOpenMemorySize = OpenMemorySize = ramAvail / OpenCount;
       }
     }

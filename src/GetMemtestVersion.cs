@@ -56,14 +56,15 @@ namespace RunMemtest
 
       try
       {
-        System.IO.StreamReader inputFile = new System.IO.StreamReader(location);
-
-        while (!inputFile.EndOfStream)
+        using (System.IO.StreamReader inputFile = new System.IO.StreamReader(location))
         {
-          string[] thisLine = inputFile.ReadLine().Split('\t');
-          if (thisLine.Length == 2)
+          while (!inputFile.EndOfStream)
           {
-            vMap.Add(thisLine[0], thisLine[1]);
+            string[] thisLine = inputFile.ReadLine().Split('\t');
+            if (thisLine.Length == 2)
+            {
+              vMap.Add(thisLine[0], thisLine[1]);
+            }
           }
         }
       }

@@ -99,7 +99,7 @@ namespace RunMemtest
 
         /// <summary>
         /// Replaces the key's line, or adds it at the end of its section, adding the section where
-        /// it is missing. No blank line is written, because CLanguage.ReadSection stops at the first.
+        /// it is missing. No blank line is written.
         /// </summary>
         private void Write(string value)
         {

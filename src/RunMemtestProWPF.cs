@@ -324,18 +324,15 @@ namespace RunMemtest
         /// </summary>
         private List<string> ReadSection()
         {
-            string inLine, section = "[Config]\nlng = English";
+            string inLine, section = "English";
             List<string> result = new List<string>();
             if (System.IO.File.Exists(sIniPath))
             {
                 StreamReader radFile = new StreamReader(sIniPath);
-                // Reading stops at the end of the file or at the first empty line. Sections below
-                // a blank line are never listed.
-                while ((inLine = radFile.ReadLine()) != null && inLine != "")
+                while ((inLine = radFile.ReadLine()) != null)
                 {
-                    // The empty-line check in the loop condition runs first, so Substring is never
-                    // called on an empty string here.
-                    if (inLine.Substring(0, 1) == "[" && inLine.Substring(inLine.Length - 1, 1) == "]")
+                    // Empty lines are skipped, so Substring is never called on an empty string.
+                    if (inLine != "" && inLine.Substring(0, 1) == "[" && inLine.Substring(inLine.Length - 1, 1) == "]")
                     {
                         section = inLine.Substring(1, inLine.Length - 2);
                         // Config holds settings rather than texts, so it is not offered as a
@@ -347,10 +344,10 @@ namespace RunMemtest
                 radFile.Close();
             }
             else
-                System.IO.File.WriteAllText(sIniPath, section);
+                System.IO.File.WriteAllText(sIniPath, "[Config]\nlng = English");
 
             // This keeps the list from ever being empty. The entry added is whatever value section
-            // last held.
+            // last held, English when no section was read.
             if (result.Count <= 0)
                 result.Add(section);
             return result;

@@ -30,6 +30,25 @@ namespace RunMemtest.Tests
         }
 
         [Fact]
+        public void FirstRunWithoutSettingsOffersEnglish()
+        {
+            File.Delete(m_sCfg);
+
+            CLanguage lng = new CLanguage();
+
+            Assert.Equal(new[] { "English" }, lng.lngList);
+            Assert.Equal("English", lng.deflng);
+        }
+
+        [Fact]
+        public void SectionsAfterABlankLineAreListed()
+        {
+            File.WriteAllText(m_sCfg, "[Config]\nlng = English\n\n[English]\n\n[Deutsch]\nTabSetting = Einstellung\n");
+
+            Assert.Equal(new[] { "English", "Deutsch" }, new CLanguage().lngList);
+        }
+
+        [Fact]
         public void SwitchReadsTheOtherSectionAndIsKept()
         {
             File.WriteAllText(m_sCfg, "[Config]\nlng = English\nCloseMemTest = True\n[English]\nTabSetting = Setting\n[Deutsch]\nTabSetting = Einstellung\n");
