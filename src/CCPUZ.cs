@@ -90,7 +90,7 @@ namespace RunMemtest
         {
             if (File.Exists(sCPUZPath) == false)
             {
-                m_Evmgr.PaintRefreshEventCall(new memtestEventArgs(false));
+                m_Evmgr.CPUZReadyEventCall(new memtestEventArgs(false));
                 return Ready;
             }
             IntPtr p_TabHwnd = IntPtr.Zero;
@@ -148,7 +148,7 @@ namespace RunMemtest
             }
 
             Ready = true;
-            m_Evmgr.PaintRefreshEventCall(new memtestEventArgs(true));
+            m_Evmgr.CPUZReadyEventCall(new memtestEventArgs(true));
             string msg = CheckSPD();
             if (msg != "")
                 MessageBox.Show("Error Message\r\n" + msg, "SPD Check Failed!!!", MessageBoxButtons.OK, MessageBoxIcon.Exclamation, MessageBoxDefaultButton.Button1, MessageBoxOptions.DefaultDesktopOnly);

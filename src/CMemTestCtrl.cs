@@ -16,10 +16,10 @@ namespace RunMemtest
         CParaMeter m_ParaMeter;
         Evmgr m_Evmgr;
 
-        public CMemTestCtrl(ref CParaMeter m_MemTest, ref Evmgr m_pEvmgr)
+        public CMemTestCtrl(ref CParaMeter m_pParaMeter, ref Evmgr m_pEvmgr)
         {
             m_Evmgr = m_pEvmgr;
-            m_ParaMeter = m_MemTest;
+            m_ParaMeter = m_pParaMeter;
             m_lsBase = new List<CMemtestBase>();
             m_dt_memInfo = new DataTable();
             DuoView = false;

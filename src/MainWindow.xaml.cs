@@ -559,7 +559,7 @@ namespace RunMemtest
         void OnCPUZReady(Object sender, EventArgs e)
         {
             // A failed CPU-Z start leaves the SPD tab hidden.
-            if ((((memtestEventArgs)e).m_Status as bool?) != true)
+            if ((((memtestEventArgs)e).Status as bool?) != true)
                 return;
 
             ThreadPool.QueueUserWorkItem(new WaitCallback((o) =>

@@ -372,9 +372,8 @@ namespace RunMemtest
        /// Event Call Function : CPU-Z
        /// </summary>
        /// <param name="e"></param>
-       public void PaintRefreshEventCall(memtestEventArgs e)
+       public void CPUZReadyEventCall(memtestEventArgs e)
        {
-          // Despite the method name, this raises CPUZReady.
           CPUZReady(this, e);
        }
 
@@ -400,7 +399,7 @@ namespace RunMemtest
         /// This is a boxed bool when the bool constructor is used, and null with the parameterless
         /// one. Handlers must check for null before casting.
         /// </summary>
-        public object m_Status { get; private set; }
+        public object Status { get; private set; }
 
         public memtestEventArgs()
         {
@@ -408,7 +407,7 @@ namespace RunMemtest
 
         public memtestEventArgs(bool m_pStatus)
         {
-            m_Status = m_pStatus;
+            Status = m_pStatus;
         }
     }
 }
