@@ -29,7 +29,7 @@ namespace RunMemtest
     public static extern bool GlobalMemoryStatusEx([In, Out] MEMORYSTATUSEX lpBuffer);
     public uint NumberOfLogicalProcessors { get; set; }
 
-    public ulong EndingAddress { get; set; }
+    public ulong UsedPhysicalMemory { get; set; }
 
     public ulong FreePhysicalMemory { get; set; }
 
@@ -486,7 +486,7 @@ namespace RunMemtest
         FreePhysicalMemory = Convert.ToUInt64(statEX.ullAvailPhys);
         TotalPhysicalMemory = Convert.ToUInt64(statEX.ullTotalPhys);
         // This holds the physical memory in use, total minus available, in bytes.
-        EndingAddress = TotalPhysicalMemory - FreePhysicalMemory;
+        UsedPhysicalMemory = TotalPhysicalMemory - FreePhysicalMemory;
 
 
         //  Motherboard

@@ -726,7 +726,7 @@ namespace RunMemtest
             btn_Burning_MemTest.Content = m_lng.BurningMemTest;
             btn_Close_MemTest.Content = m_lng.CloseMemTest;
             chk_ChangSorting.Content = m_lng.ChangeSorting;
-            chk_Run_in_BK.Content = m_lng.RuninBackground;
+            chk_Run_in_BK.Content = m_lng.RunInBackground;
 
             Label_CalculateDisplay.Content = m_lng.CalculateDisplay;
             Label_MemoryCheckPeriod.Content = m_lng.MemoryCheckPeriod;

@@ -195,11 +195,7 @@ namespace RunMemtest
         {
             get { return m_dic["ChangeSorting"].GetString; }
         }
-        /// <summary>
-        /// The key is "RunInBackground", which differs in case from the property name. Dictionary
-        /// lookups here are case-sensitive.
-        /// </summary>
-        public string RuninBackground
+        public string RunInBackground
         {
             get { return m_dic["RunInBackground"].GetString; }
         }
@@ -328,8 +324,8 @@ namespace RunMemtest
             List<string> result = new List<string>();
             if (System.IO.File.Exists(sIniPath))
             {
-                StreamReader radFile = new StreamReader(sIniPath);
-                while ((inLine = radFile.ReadLine()) != null)
+                StreamReader readFile = new StreamReader(sIniPath);
+                while ((inLine = readFile.ReadLine()) != null)
                 {
                     // Empty lines are skipped, so Substring is never called on an empty string.
                     if (inLine != "" && inLine.Substring(0, 1) == "[" && inLine.Substring(inLine.Length - 1, 1) == "]")
@@ -341,7 +337,7 @@ namespace RunMemtest
                             result.Add(section);
                     }
                 }
-                radFile.Close();
+                readFile.Close();
             }
             else
                 System.IO.File.WriteAllText(sIniPath, "[Config]\nlng = English");
