@@ -35,13 +35,13 @@ namespace RunMemtest
         Evmgr m_Evmgr = new Evmgr();
         ErrMsgFrm m_ErrMsgFrm;
         bool bTextBoxUsing;
-        DispatcherTimer _UpdataTimer;
+        DispatcherTimer m_UpdateTimer;
 
         #endregion
         #region MyFunc
         public MainWindow()
         {
-            _UpdataTimer = new DispatcherTimer();
+            m_UpdateTimer = new DispatcherTimer();
             m_ParaMeter = new CParaMeter();
             m_MemTest = new CMemTestCtrl( ref m_ParaMeter, ref m_Evmgr);
             m_CPUZ = new CCPUZ(ref m_ParaMeter, ref m_Evmgr);
@@ -120,11 +120,11 @@ namespace RunMemtest
             m_ParaMeter.RunMemtestStatus = MemtestState.MEMTEST_READY;
             BTNStatus(Status: true);
             SPDCheck.Visibility = Visibility.Hidden;
-            _UpdataTimer.Interval = TimeSpan.FromSeconds(1);
+            m_UpdateTimer.Interval = TimeSpan.FromSeconds(1);
             m_Evmgr.OpenDone += OnStartDone;
             m_Evmgr.RunDone += OnRunDone;
-            _UpdataTimer.Tick += UpdateInfoDate;
-            _UpdataTimer.Start();
+            m_UpdateTimer.Tick += UpdateInfoData;
+            m_UpdateTimer.Start();
             Win32.SetForegroundWindow(new WindowInteropHelper(this).Handle);
             Process CurrentProcess = Process.GetCurrentProcess();
             // The tool raises its own priority to High so its one-second monitor timer keeps
@@ -170,7 +170,7 @@ namespace RunMemtest
         /// This runs on the dispatcher timer every second, so every Sleep below blocks the UI
         /// thread for that long.
         /// </summary>
-        public void UpdateInfoDate(Object sender, EventArgs e)
+        public void UpdateInfoData(Object sender, EventArgs e)
         {
             m_ParaMeter.UpdateSysteminfo(m_MemTest.AvgProgress, false);
             m_MemTest.LoadBalance();
@@ -572,7 +572,7 @@ namespace RunMemtest
             }));
         }
 
-        void cpytoCPUZ_Click(object sender, EventArgs e)
+        void CopyFromCPUZ_Click(object sender, EventArgs e)
         {
             if (m_CPUZ == null && m_CPUZ.status)
                 return;
@@ -607,7 +607,7 @@ namespace RunMemtest
             }
         }
 
-        void Button_Click(object sender, RoutedEventArgs e)
+        void ImageSavePath_Click(object sender, RoutedEventArgs e)
         {
             System.Windows.Forms.FolderBrowserDialog folder = new System.Windows.Forms.FolderBrowserDialog();
 
