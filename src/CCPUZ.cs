@@ -177,8 +177,8 @@ namespace RunMemtest
         private string CheckSPD()
         {
             string msg = "";
-            bool[] a = new bool[4] { m_ParaMeter.EnableBandwidth, m_ParaMeter.EnableModuleSize, m_ParaMeter.EnablePartNumber, m_ParaMeter.EnableSerialNumber };
-            object[] b = new object[4] { m_ParaMeter.Bandwidth, m_ParaMeter.ModuleSize, m_ParaMeter.PartNumber, m_ParaMeter.SerialNumber };
+            bool[] enabled = new bool[4] { m_ParaMeter.EnableBandwidth, m_ParaMeter.EnableModuleSize, m_ParaMeter.EnablePartNumber, m_ParaMeter.EnableSerialNumber };
+            object[] expected = new object[4] { m_ParaMeter.Bandwidth, m_ParaMeter.ModuleSize, m_ParaMeter.PartNumber, m_ParaMeter.SerialNumber };
             for (int i = 0; i < m_SPDInfo.Count; i++)
             {
                 // Slots that read as empty have a size of 0 and are not checked.
@@ -186,12 +186,12 @@ namespace RunMemtest
                     continue;
                 for (int j = 0; j < 4; j++)
                 {
-                    if (a[j] == false)
+                    if (enabled[j] == false)
                         continue;
                     // Values are compared as strings, so expected and read values must format the
                     // same way, for example 2400 and "2400".
-                    if (b[j].ToString() != m_SPDInfo[i].Dst[j].ToString())
-                        msg = string.Format("{0}Slot # {1}\r\nSrc {2} = {3}\r\nDst {2} = {4}\r\n", msg, m_SPDInfo[i].GetSlot, m_SPDInfo[i].ItemName[j], b[j].ToString(), m_SPDInfo[i].Dst[j].ToString());
+                    if (expected[j].ToString() != m_SPDInfo[i].Dst[j].ToString())
+                        msg = string.Format("{0}Slot # {1}\r\nSrc {2} = {3}\r\nDst {2} = {4}\r\n", msg, m_SPDInfo[i].GetSlot, m_SPDInfo[i].ItemName[j], expected[j].ToString(), m_SPDInfo[i].Dst[j].ToString());
                 }
             }
             return msg;

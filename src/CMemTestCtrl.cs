@@ -97,8 +97,8 @@ namespace RunMemtest
             get
             {
                 double Sumoperation = 0.0;
-                foreach (var m_tmp in m_lsBase)
-                    Sumoperation += m_tmp.Progress;
+                foreach (var memtest in m_lsBase)
+                    Sumoperation += memtest.Progress;
 
                 // With no instances this divides by zero and yields NaN.
                 Sumoperation /= m_lsBase.Count;
@@ -113,8 +113,8 @@ namespace RunMemtest
 
                 // With no instances this returns Int32.MaxValue.
                 int tmpMin = Int32.MaxValue;
-                foreach (var m_tmp in m_lsBase)
-                    tmpMin = Math.Min((int)m_tmp.Progress, tmpMin);
+                foreach (var memtest in m_lsBase)
+                    tmpMin = Math.Min((int)memtest.Progress, tmpMin);
 
                 return tmpMin;
             }
@@ -127,19 +127,19 @@ namespace RunMemtest
 
             double avg = AvgProgress;
             int i = 0;
-            foreach (var m_tmp in m_lsBase)
+            foreach (var memtest in m_lsBase)
             {
                 // Instances within 1.9 of the average run at Normal priority; ones more than 2
                 // ahead drop to BelowNormal so the rest catch up, once the average passes 3.
-                if (m_tmp.Progress < (avg + 1.9f) && m_tmp.Progress > (avg - 1.9f) && m_tmp.memProcess.PriorityClass != ProcessPriorityClass.Normal)
+                if (memtest.Progress < (avg + 1.9f) && memtest.Progress > (avg - 1.9f) && memtest.memProcess.PriorityClass != ProcessPriorityClass.Normal)
                 {
-                    m_tmp.memProcess.PriorityClass = ProcessPriorityClass.Normal;
-                    Console.Write(string.Format("ProcessPriority Up #{0} = {1:F3} / {2:F3}\r\n", i, m_tmp.Progress, avg));
+                    memtest.memProcess.PriorityClass = ProcessPriorityClass.Normal;
+                    Console.Write(string.Format("ProcessPriority Up #{0} = {1:F3} / {2:F3}\r\n", i, memtest.Progress, avg));
                 }
-                else if (avg > 3.0 && m_tmp.Progress - 2.0 > avg && m_tmp.memProcess.PriorityClass != ProcessPriorityClass.BelowNormal)
+                else if (avg > 3.0 && memtest.Progress - 2.0 > avg && memtest.memProcess.PriorityClass != ProcessPriorityClass.BelowNormal)
                 {
-                    m_tmp.memProcess.PriorityClass = ProcessPriorityClass.BelowNormal;
-                    Console.Write(string.Format("ProcessPriority Down #{0} = {1:F3} / {2:F3}\r\n", i, m_tmp.Progress, avg));
+                    memtest.memProcess.PriorityClass = ProcessPriorityClass.BelowNormal;
+                    Console.Write(string.Format("ProcessPriority Down #{0} = {1:F3} / {2:F3}\r\n", i, memtest.Progress, avg));
                 }
                 i++;
             }
@@ -194,9 +194,9 @@ namespace RunMemtest
         }
         private void memOpen()
         {
-            foreach (var m_tmp in m_lsBase)
+            foreach (var memtest in m_lsBase)
             {
-                m_tmp.RefreshhWnd();
+                memtest.RefreshhWnd();
             }
             m_Evmgr.OpenMemtestDoneEventCall(new memtestEventArgs());
         }
@@ -207,9 +207,9 @@ namespace RunMemtest
 
         private void memRun()
         {
-            foreach (var m_tmp in m_lsBase)
+            foreach (var memtest in m_lsBase)
             {
-                m_tmp.Run();
+                memtest.Run();
             }
             m_Evmgr.RunMemtestDoneEventCall(new memtestEventArgs());
         }

@@ -24,9 +24,9 @@ namespace RunMemtest
 
       Dictionary<string, string> verMap = versionMapping();
 
-      foreach (var dllFile in files)
+      foreach (var exeFile in files)
       {
-        FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(dllFile.FullName);
+        FileVersionInfo myFileVersionInfo = FileVersionInfo.GetVersionInfo(exeFile.FullName);
         try
         {
           // A description that is null or shorter than seven characters throws, and the catch
@@ -34,7 +34,7 @@ namespace RunMemtest
           if (myFileVersionInfo.FileDescription.Substring(0, 7).ToLower() == "memtest" ||
             myFileVersionInfo.FileDescription == "Memory Diagnostic")
           {
-            rtnList.Add(new VersionBase(dllFile, verMap));
+            rtnList.Add(new VersionBase(exeFile, verMap));
           }
         }
         catch (System.Exception) { }
