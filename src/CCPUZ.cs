@@ -205,7 +205,7 @@ namespace RunMemtest
             IntPtr currChild = IntPtr.Zero;
             // maxCount limits how many siblings are walked; each FindWindowEx call continues after
             // the previous child.
-            while (true && ct++ < maxCount)
+            while (ct++ < maxCount)
             {
                 currChild = Win32.FindWindowEx(hParent, prevChild, null, null);
                 if (currChild == IntPtr.Zero)

@@ -362,7 +362,7 @@ namespace RunMemtest
     private void TimerSetCheckPoint()
     {
       sw.Stop();
-      dTimerCheckPoint = (double)sw.Elapsed.TotalMilliseconds;
+      dTimerCheckPoint = sw.Elapsed.TotalMilliseconds;
       sw.Start();
     }
 
@@ -375,7 +375,7 @@ namespace RunMemtest
       if (AutoScreenCapPeriod != 0 && RunMemtestStatus == MemtestState.MEMTEST_BURNING)
       {
         PrtScnSw.Stop();
-        double dTime = (double)PrtScnSw.Elapsed.TotalMilliseconds;
+        double dTime = PrtScnSw.Elapsed.TotalMilliseconds;
         PrtScnSw.Start();
 
         if ((((dTime) / 1000.0) / 60) >= AutoScreenCapPeriod)
@@ -483,8 +483,8 @@ namespace RunMemtest
         MEMORYSTATUSEX statEX = new MEMORYSTATUSEX();
         GlobalMemoryStatusEx(statEX);
 
-        FreePhysicalMemory = Convert.ToUInt64(statEX.ullAvailPhys);
-        TotalPhysicalMemory = Convert.ToUInt64(statEX.ullTotalPhys);
+        FreePhysicalMemory = statEX.ullAvailPhys;
+        TotalPhysicalMemory = statEX.ullTotalPhys;
         // This holds the physical memory in use, total minus available, in bytes.
         UsedPhysicalMemory = TotalPhysicalMemory - FreePhysicalMemory;
 
@@ -504,7 +504,7 @@ namespace RunMemtest
           }
         }
 
-        FreePhysicalMemory = Convert.ToUInt64(statEX.ullAvailPhys);
+        FreePhysicalMemory = statEX.ullAvailPhys;
 
         m_dt_ramInfo.Rows.Add(new object[] {
                 Convert.ToString(TotalPhysicalMemory / 1024/ 1024) + " MB",
@@ -522,7 +522,7 @@ namespace RunMemtest
         MEMORYSTATUSEX statEX = new MEMORYSTATUSEX();
         GlobalMemoryStatusEx(statEX);
 
-        FreePhysicalMemory = Convert.ToUInt64(statEX.ullAvailPhys);
+        FreePhysicalMemory = statEX.ullAvailPhys;
 
         m_dt_ramInfo.Rows[0]["FreeRAM"] = Convert.ToString(FreePhysicalMemory / 1024 / 1024) + " MB";
 

@@ -272,8 +272,8 @@ namespace RunMemtest
             // handler skips them. Without that guard, one box's update would re-run the
             // calculation for the other.
             if (m_ParaMeter.RunMemtestStatus == MemtestState.MEMTEST_INITIALIZE ||
-                string.IsNullOrEmpty(textBox_Size.Text.ToString()) ||
-                string.IsNullOrEmpty(textBox_Count.Text.ToString()) ||
+                string.IsNullOrEmpty(textBox_Size.Text) ||
+                string.IsNullOrEmpty(textBox_Count.Text) ||
                 bTextBoxUsing ||
                 m_ParaMeter.AutoCalc)
                 return;
@@ -289,7 +289,7 @@ namespace RunMemtest
                     // is not a number restores the default.
                     if (iMemSize > m_ParaMeter.MaximumMemoryUsagePerMemtest)
                     {
-                        iMemSize = (int)m_ParaMeter.MaximumMemoryUsagePerMemtest;
+                        iMemSize = m_ParaMeter.MaximumMemoryUsagePerMemtest;
                         textBox_Size.Text = string.Format("{0:D}", m_ParaMeter.MaximumMemoryUsagePerMemtest);
                     }
                     else if (iMemSize <= 0)
@@ -324,7 +324,7 @@ namespace RunMemtest
                     {
                         if (iFreePhyMemSize > m_ParaMeter.MaximumMemoryUsagePerMemtest)
                         {
-                            iFreePhyMemSize = (int)m_ParaMeter.MaximumMemoryUsagePerMemtest;
+                            iFreePhyMemSize = m_ParaMeter.MaximumMemoryUsagePerMemtest;
                         }
                         m_ParaMeter.OpenMemorySize = (uint)iFreePhyMemSize;
                         textBox_Size.Text = string.Format("{0:D}", m_ParaMeter.OpenMemorySize);
@@ -784,7 +784,7 @@ namespace RunMemtest
                     if (recHeight > height * 0.5)
                     {
                         Width = 840;
-                        Height = 200 + 21 * (m_ParaMeter.OpenCount / 2); ;
+                        Height = 200 + 21 * (m_ParaMeter.OpenCount / 2);
                     }
                     else
                     {
@@ -855,9 +855,8 @@ namespace RunMemtest
                 object value, CultureInfo cultureInfo)
             {
                 int v = 0;
-                bool i = int.TryParse(value.ToString(), out v);
 
-                if(i)
+                if(int.TryParse(value.ToString(), out v))
                 {
                     return new ValidationResult(true, null);
                 }
@@ -879,7 +878,7 @@ namespace RunMemtest
                 {
                     // The label shows the first five characters of the MD5, after the version when
                     // there is one.
-                    lb_Version.Content = (memtestver.Version == null) ? string.Format("{0}", memtestver.MD5.Substring(0, 5)) : string.Format("{0} / {1}", memtestver.Version, memtestver.MD5.Substring(0, 5));
+                    lb_Version.Content = (memtestver.Version == null) ? memtestver.MD5.Substring(0, 5) : string.Format("{0} / {1}", memtestver.Version, memtestver.MD5.Substring(0, 5));
                     m_ParaMeter.MemVersion = memtestver.MD5;
                 }
             }
@@ -893,7 +892,7 @@ namespace RunMemtest
                 if((item as VersionBase).MD5 == m_ParaMeter.MemSelectVersion.MD5)
                 {
                     ls_Version.SelectedItem = item;
-                    lb_Version.Content = (m_ParaMeter.MemSelectVersion.Version == null) ? string.Format("{0}", m_ParaMeter.MemSelectVersion.MD5.Substring(0, 5)) : string.Format("{0} / {1}", m_ParaMeter.MemSelectVersion.Version, m_ParaMeter.MemSelectVersion.MD5.Substring(0, 5));
+                    lb_Version.Content = (m_ParaMeter.MemSelectVersion.Version == null) ? m_ParaMeter.MemSelectVersion.MD5.Substring(0, 5) : string.Format("{0} / {1}", m_ParaMeter.MemSelectVersion.Version, m_ParaMeter.MemSelectVersion.MD5.Substring(0, 5));
                 }
             }
         }
