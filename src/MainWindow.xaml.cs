@@ -833,9 +833,9 @@ namespace RunMemtest
 
             if (lst.SelectedItem != null)
             {
-                // Column 4 of a coverage row holds that instance's error text, and an empty value
-                // means there is nothing to show.
-                string ErrMsg = (lst.SelectedItem as DataRowView).Row[4].ToString();
+                // The ErrorsMsg column of a coverage row holds that instance's error text, and an
+                // empty value means there is nothing to show.
+                string ErrMsg = (lst.SelectedItem as DataRowView).Row["ErrorsMsg"].ToString();
                 if (ErrMsg == "")
                     return;
                 // One ErrMsgFrm is created and reused for later selections.
